@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Health;
+using static Health;
 
 public class DashAbility : MonoBehaviour, IAbility, IDashState 
 {

@@ -260,7 +260,8 @@ public class Health : MonoBehaviour
     {
         isDashing = false;
 
-        var scripts = GetComponents<MonoBehaviour>();
+        // The dash is picked up as a child of the AbilitySlot, so children are searched too.
+        var scripts = GetComponentsInChildren<MonoBehaviour>();
 
         foreach (var s in scripts)
         {

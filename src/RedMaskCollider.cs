@@ -4,10 +4,10 @@ using UnityEngine.SceneManagement;
 public class RedMaskCollider : MonoBehaviour
 {
    /// <summary>
-   /// Any collider entering this trigger loads the win scene; there is no tag check, so enemies or
-   /// projectiles can trigger it too.
+   /// Only the player entering this trigger loads the win scene; enemies and projectiles are ignored.
    /// </summary>
    private void OnTriggerEnter2D(Collider2D collision) {
+       if (!collision.CompareTag("Player")) return;
        SceneManager.LoadScene("YouWin");
    }
 }

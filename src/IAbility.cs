@@ -1,0 +1,6 @@
+/// <summary>
+/// An ability the AbilitySlot can equip and use.
+/// </summary>
+public interface IAbility {
+    void UseAbility();
+}

@@ -1,0 +1,9 @@
+public enum RoomType
+{
+    Start,
+    Normal,
+    Boss,
+    Treasure,
+    Shop,
+    Secret
+}
