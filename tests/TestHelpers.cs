@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -39,4 +41,15 @@ static class TestHelpers
 
     public static void Near(Vector2 expected, Vector2 actual, float tolerance = 0.01f) =>
         Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected}, got {actual}");
+
+    /// <summary>What the game logs while the action runs.</summary>
+    public static string Log(Action action)
+    {
+        var original = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(original); }
+        return log.ToString();
+    }
 }
