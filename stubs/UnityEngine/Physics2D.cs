@@ -133,7 +133,7 @@ namespace UnityEngine
             var colliders = Colliders();
             var solids = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
-            foreach (var body in colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList())
+            foreach (var body in Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
             {
                 if (body.bodyType == RigidbodyType2D.Static) continue;
                 if (body.bodyType == RigidbodyType2D.Dynamic) body.velocity += new Vector2(0, -9.81f * body.gravityScale * Time.fixedDeltaTime);
