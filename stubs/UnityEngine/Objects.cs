@@ -94,8 +94,10 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
-                foreach (var component in t.gameObject.components.OfType<T>())
-                    return component;
+            {
+                var found = t.gameObject.GetComponents<T>();
+                if (found.Length > 0) return found[0];
+            }
             return default;
         }
 
