@@ -86,7 +86,7 @@ namespace UnityEngine
         internal static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         static List<Collider2D> Colliders() =>
-            Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
+            Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
 
         static IEnumerable<Collider2D> OnLayers(int layerMask) => Colliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0);
 
@@ -133,7 +133,7 @@ namespace UnityEngine
             var colliders = Colliders();
             var solids = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
-            foreach (var body in Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
+            foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 if (body.bodyType == RigidbodyType2D.Static) continue;
                 if (body.bodyType == RigidbodyType2D.Dynamic) body.velocity += new Vector2(0, -9.81f * body.gravityScale * Time.fixedDeltaTime);
