@@ -12,9 +12,9 @@ public class AbilityPickup : MonoBehaviour {
 
         // Equipar: destruir current si existe
         if (slot.currentAbility != null) {
-            // The old ability component is removed before the new one is equipped, so the slot
-            // never holds two abilities at once.
-            Destroy(slot.currentAbility);
+            // The old ability is removed before the new one is equipped, so the slot never holds
+            // two abilities at once; a picked-up one goes with the child object it was cloned on.
+            Destroy(slot.currentAbility.transform.parent == slot.transform ? slot.currentAbility.gameObject : (Object)slot.currentAbility);
         }
 
         var newAbility = Instantiate(abilityPrefab, slot.transform);
