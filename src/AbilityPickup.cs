@@ -14,7 +14,7 @@ public class AbilityPickup : MonoBehaviour {
         if (slot.currentAbility != null) {
             // The old ability is removed before the new one is equipped, so the slot never holds
             // two abilities at once; a picked-up one goes with the child object it was cloned on.
-            Destroy(slot.currentAbility.transform.parent == slot.transform ? slot.currentAbility.gameObject : (Object)slot.currentAbility);
+            Destroy(slot.currentAbility.transform.parent == slot.transform ? slot.currentAbility.gameObject : slot.currentAbility);
         }
 
         var newAbility = Instantiate(abilityPrefab, slot.transform);

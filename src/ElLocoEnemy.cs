@@ -81,7 +81,7 @@ public class ElLocoEnemy : Enemy
             return;
         }
 
-        Vector2 toTarget = (Vector2)(target.position - transform.position);
+        Vector2 toTarget = target.position - transform.position;
         float dist = toTarget.magnitude;
 
         // Holds still within stopDistance instead of pushing into the target.
@@ -181,7 +181,7 @@ public class ElLocoEnemy : Enemy
         isJumpingBack = true;
 
         // Jumps straight away from the target.
-        Vector2 jumpDir = (Vector2)(transform.position - target.position).normalized;
+        Vector2 jumpDir = (transform.position - target.position).normalized;
 
         rb.velocity = Vector2.zero;
         // The impulse ignores mass-independent speed: the Rigidbody2D's mass scales how far it
@@ -211,7 +211,7 @@ public class ElLocoEnemy : Enemy
             if (!isActive || target == null || isKnockedBack || isJumpingBack || isDashing)
                 continue;
 
-            Vector2 toTarget = (Vector2)(target.position - transform.position);
+            Vector2 toTarget = target.position - transform.position;
             float dist = toTarget.magnitude;
             // The tiny-distance check guards normalization; it only matters if minDistanceToDash
             // is 0 or less.

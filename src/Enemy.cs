@@ -52,7 +52,7 @@ public class Enemy : Health
             return;
         }
 
-        Vector2 toTarget = (Vector2)(target.position - transform.position);
+        Vector2 toTarget = target.position - transform.position;
         if (toTarget.magnitude <= stopDistance)
         {
             rb.velocity = Vector2.zero;
