@@ -35,8 +35,7 @@ public class Projectile : MonoBehaviour
     public void Init(Vector2 dir)
     {
         direction = dir.normalized;
-        var velocity = direction * this.ProjectileStats.speed;
-        rb.velocity = velocity;
+        rb.velocity = direction * this.ProjectileStats.speed;
         StartCoroutine(DestroyCoroutine());
     }
 
