@@ -38,9 +38,9 @@ public class DestroyPiano : MonoBehaviour
         }
 
         // The effect is enlarged by 1.5 and shifted 0.8 units down from the prop's position.
-        var Source = Instantiate(explosionPrefab, transform.position, Quaternion.identity);
-        Source.transform.localScale = Vector3.one * 1.5f;
-        Source.transform.position = new Vector3(Source.transform.position.x, Source.transform.position.y - 0.8f, Source.transform.position.z);
+        var explosion = Instantiate(explosionPrefab, transform.position, Quaternion.identity);
+        explosion.transform.localScale = Vector3.one * 1.5f;
+        explosion.transform.position = new Vector3(explosion.transform.position.x, explosion.transform.position.y - 0.8f, explosion.transform.position.z);
         Destroy(gameObject);
     }
 }
