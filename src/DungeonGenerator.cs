@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class DungeonGenerator : MonoBehaviour {
     public bool randomSeed = true;
